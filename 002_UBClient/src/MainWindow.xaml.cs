@@ -108,6 +108,8 @@ namespace UBClient
 			_notifyIcon.Visible = true;
 			System.Windows.Forms.ContextMenu menu = new System.Windows.Forms.ContextMenu();
 			menu.MenuItems.Add("Open", this.open_Click);
+			menu.MenuItems.Add("Word of the day", this.daily_Click);
+			menu.MenuItems.Add("Random word", this.random_Click);
 			menu.MenuItems.Add("Check for update", this.checkUpdate_Click);
 			menu.MenuItems.Add("Options", this.options_Click);
 			menu.MenuItems.Add("-");
@@ -342,7 +344,7 @@ namespace UBClient
 			}
 			else
 			{
-				if (this.tWord.Inlines.Count==0)
+				if (string.IsNullOrEmpty(this.ttWord.Text))
 				{
 					tDefinition.Document = null;
 				}
@@ -408,6 +410,30 @@ namespace UBClient
 				}
 			}
 			return UpdateResult.NoData;
+		}
+
+		private void daily_Click(object sender, EventArgs e)
+		{
+			RequestDefinition(() => _search.get_daily_definitionAsync(_key));
+		}
+
+		private void random_Click(object sender, EventArgs e)
+		{
+			RequestDefinition(() => _search.get_random_definitionAsync(_key));
+		}
+
+		private void RequestDefinition(Action request)
+		{
+			if (_invalidKey) return;
+			try
+			{
+				if (CheckSearchService()) request();
+			}
+			catch (Exception err)
+			{
+				tDefinition.Document = ConvertToFlowDocument(err.Message);
+				Log.WriteException(err);
+			}
 		}
 
 		private void options_Click(object sender, EventArgs e)
