@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
@@ -14,12 +13,18 @@ namespace UBClient.Tests
         private const string Key = "TEST_KEY";
         private static readonly int _port = StartService();
 
-        private static int StartService()
+        private static int FreePort()
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
+            return port;
+        }
+
+        private static int StartService()
+        {
+            int port = FreePort();
             new UrbanService.Server("127.0.0.1", port, new[] { Key }).Start();
             return port;
         }
@@ -97,11 +102,7 @@ namespace UBClient.Tests
         [Fact]
         public void FailureOfAnUnreachableServiceComesOutOfResult()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int closedPort = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            Exception error = Assert.ThrowsAny<Exception>(() => Lookup(Search(closedPort), "proof"));
+            Exception error = Assert.ThrowsAny<Exception>(() => Lookup(Search(FreePort()), "proof"));
             Assert.IsType<WebException>(error.InnerException);
         }
     }
