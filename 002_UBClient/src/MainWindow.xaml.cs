@@ -304,7 +304,7 @@ namespace UBClient
 				html = html.Replace("&apos;", "'");
 				html = html.Replace("\n", "<br>");
 				xaml = HTMLConverter.HtmlToXamlConverter.ConvertHtmlToXaml(html, true);
-				byte[] bytes = System.Text.Encoding.Default.GetBytes(xaml);
+				byte[] bytes = System.Text.Encoding.UTF8.GetBytes(xaml);
 				FlowDocument flowDocument = System.Windows.Markup.XamlReader.Load(new MemoryStream(bytes)) as FlowDocument;
 				return flowDocument;
 			}
